@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace PeldeNor
+{
+    public class W_Information : Window
+    {
+    }
+}
