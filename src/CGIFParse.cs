@@ -42,11 +42,10 @@ namespace PeldeNor
                 this.AutoRepeat = AutoRepeat;
                 _GifBitmapDecoder = new GifBitmapDecoder(sri.Stream, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
                 _FramesCounts = _GifBitmapDecoder.Frames.Count;
-                // The decoder has already consumed the stream, so ReadBytes may return fewer bytes
-                // than len unless the stream position is back at zero.
                 int len = (int)sri.Stream.Length;
                 if (len > 0)
                 {
+                    sri.Stream.Position = 0;
                     using (BinaryReader reader = new BinaryReader(sri.Stream))
                     {
                         GIFDataBytes = reader.ReadBytes(len);
@@ -255,9 +254,6 @@ namespace PeldeNor
         private int ParseExtensionBlock()
         {
             int blockLen = GIFDataBytes[CurByteIndex + 2];
-            CurByteIndex += blockLen + 2 + 1;
-            // This tests the byte after the skipped block, so it reads from data that follows the
-            // extension rather than from its own label.
             if (GIFDataBytes[CurByteIndex + 1] == 0xFF)
             {
                 if (blockLen > 10)
@@ -272,6 +268,7 @@ namespace PeldeNor
                     }
                 }
             }
+            CurByteIndex += blockLen + 2 + 1;
             while (GIFDataBytes[CurByteIndex] != 0x00)
                 CurByteIndex += GIFDataBytes[CurByteIndex] + 1;
 
