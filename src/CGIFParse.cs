@@ -33,6 +33,7 @@ namespace PeldeNor
         /// </summary>
         public bool SetGIFAnimation(string ResourceUri, Canvas TargetCanvas, bool AutoStart = false, bool AutoRepeat = false)
         {
+            Pause();
             CurFrameIndex = 0;
             StreamResourceInfo sri = Application.GetResourceStream(new Uri(ResourceUri));
             if (sri != null)
@@ -40,7 +41,7 @@ namespace PeldeNor
                 this.TargetCanvas = TargetCanvas;
                 this.AutoStart = AutoStart;
                 this.AutoRepeat = AutoRepeat;
-                _GifBitmapDecoder = new GifBitmapDecoder(sri.Stream, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.Default);
+                _GifBitmapDecoder = new GifBitmapDecoder(sri.Stream, BitmapCreateOptions.PreservePixelFormat, BitmapCacheOption.OnLoad);
                 _FramesCounts = _GifBitmapDecoder.Frames.Count;
                 int len = (int)sri.Stream.Length;
                 if (len > 0)

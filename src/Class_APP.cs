@@ -42,8 +42,7 @@ namespace PeldeNor
             try
             {
                 Process[] _Process = Process.GetProcessesByName(ProcessName);
-                // One failed Kill ends the loop and the remaining processes are left running.
-                foreach (Process _p in _Process) { _p.Kill(); }
+                foreach (Process _p in _Process) { try { _p.Kill(); } catch { } }
             }
             catch { }
         }
@@ -67,9 +66,9 @@ namespace PeldeNor
         {
             Class_DataCenter.notifyIcon = new NotifyIcon();
             Class_DataCenter.notifyIcon.Text = Class_DataCenter.ProjectName;
-            Stream iconStream = System.Windows.Application.GetResourceStream(Class_DataCenter.Uri_Icon).Stream;
-            // Requests the 16x16 image from the icon resource for the tray.
-            Class_DataCenter.notifyIcon.Icon = new System.Drawing.Icon(iconStream, new System.Drawing.Size(16, 16));
+            using (Stream iconStream = System.Windows.Application.GetResourceStream(Class_DataCenter.Uri_Icon).Stream)
+                // Requests the 16x16 image from the icon resource for the tray.
+                Class_DataCenter.notifyIcon.Icon = new System.Drawing.Icon(iconStream, new System.Drawing.Size(16, 16));
             Class_DataCenter.notifyIcon.Visible = true;
         }
         internal static void Reboot()

@@ -30,7 +30,7 @@ namespace PeldeNor
             // Any empty argument yields "", which requests the base address with no command.
             if (string.IsNullOrEmpty(In_Command) || string.IsNullOrEmpty(In_Key) || string.IsNullOrEmpty(In_Data)) return "";            
             if (In_Data.Substring(In_Data.Length - 1, 1).Equals("&")) In_Data = In_Data.Remove(In_Data.Length - 1, 1);            
-            return string.Format("{0}?{1}={2}", In_Command, In_Key, In_Data);
+            return string.Format("{0}?{1}={2}", In_Command, In_Key, Uri.EscapeDataString(In_Data));
         }
         static async Task<byte[]> DownloadWebData(string URL) 
         {            
@@ -46,8 +46,11 @@ namespace PeldeNor
                 // Milliseconds, so 30*1000 is 30 seconds.
                 conn.Timeout = Timeout;
                 MemoryStream buff = new MemoryStream();
-                System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)(await conn.GetResponseAsync());
-                response.GetResponseStream().CopyTo(buff);
+                Task<System.Net.WebResponse> responseTask = conn.GetResponseAsync();
+                // GetResponseAsync does not apply Timeout, so the request is aborted once it passes.
+                if (await Task.WhenAny(responseTask, Task.Delay(Timeout)) != responseTask) conn.Abort();
+                using (System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)(await responseTask))
+                    response.GetResponseStream().CopyTo(buff);
                 
                 return buff.ToArray();
             }        

@@ -226,23 +226,24 @@ namespace PeldeNor
                 {
                     TextSize[] TextSize = new TextSize[In_String.Length];
 
-                    System.Windows.Forms.Control control = new System.Windows.Forms.Control();
-                    System.Drawing.Graphics graphics = control.CreateGraphics();
-                    // Measuring in points keeps the size of the 12-point font in the same unit as
-                    // the bucket thresholds below.
-                    graphics.PageUnit = System.Drawing.GraphicsUnit.Point;
-
-                    for (int Index = 0; Index < In_String.Length; Index++)
+                    using (System.Windows.Forms.Control control = new System.Windows.Forms.Control())
+                    using (System.Drawing.Graphics graphics = control.CreateGraphics())
+                    using (System.Drawing.Font font = new System.Drawing.Font(In_FontFamily, In_FontSize))
                     {
-                        // Each line wraps at 480 points, so a measured width never goes past 480
-                        // and the bucket steps never see longer unwrapped lines.
-                        System.Drawing.SizeF size = graphics.MeasureString(In_String[Index], new System.Drawing.Font(In_FontFamily, In_FontSize), 480);
-                        TextSize[Index] = new TextSize();
-                        TextSize[Index].Width = size.Width;
-                        TextSize[Index].Height = size.Height;
-                    }
+                        // Measuring in points keeps the size of the 12-point font in the same unit as
+                        // the bucket thresholds below.
+                        graphics.PageUnit = System.Drawing.GraphicsUnit.Point;
 
-                    graphics.Dispose();
+                        for (int Index = 0; Index < In_String.Length; Index++)
+                        {
+                            // Each line wraps at 480 points, so a measured width never goes past 480
+                            // and the bucket steps never see longer unwrapped lines.
+                            System.Drawing.SizeF size = graphics.MeasureString(In_String[Index], font, 480);
+                            TextSize[Index] = new TextSize();
+                            TextSize[Index].Width = size.Width;
+                            TextSize[Index].Height = size.Height;
+                        }
+                    }
 
                     return TextSize;
                 }

@@ -34,6 +34,8 @@ namespace PeldeNor.Tests
 
             Assert.Equal(Success, await Class_ServerConnect.SetBackupImagePath(@"D:\RAM Disk\backup.img"));
             Assert.Equal(@"D:\RAM Disk\backup.img", Service.BackupImagePath);
+            Assert.Equal(Success, await Class_ServerConnect.SetBackupImagePath(@"D:\R&D #2\backup+100%.img"));
+            Assert.Equal(@"D:\R&D #2\backup+100%.img", Service.BackupImagePath);
 
             Assert.Equal(Success, await Class_ServerConnect.BackupNow());
 
