@@ -33,7 +33,7 @@ namespace PeldeNor
             {
                 // Broadcasts to all top-level windows so the running instance can show itself,
                 // then this one exits.
-                Class_DataCenter.PostMessage((IntPtr)0xffff, Class_DataCenter.WM_SHOWAPP, IntPtr.Zero, IntPtr.Zero);
+                Class_DataCenter.PostMessage((IntPtr)Class_DataCenter.HWND_BROADCAST, Class_DataCenter.WM_SHOWAPP, IntPtr.Zero, IntPtr.Zero);
                 Environment.Exit(0);
             }
         }
@@ -51,8 +51,7 @@ namespace PeldeNor
             int _Windows_Version = 0;
             try
             {
-                OperatingSystem OSVersion = System.Environment.OSVersion;
-                _Windows_Version = OSVersion.Version.Major;
+                _Windows_Version = Environment.OSVersion.Version.Major;
                 // Major version 6 is the lowest accepted; anything lower, or an error reading the
                 // version, shows the message and exits.
                 if (_Windows_Version < 6) { new W_Msgbox(W_Msgbox.Enum_MsgBoxType.OK, "M_Error_NotSupport", "", "M_Msgbox_OK", "").ShowDialog(); Environment.Exit(0); }

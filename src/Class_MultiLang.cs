@@ -9,7 +9,7 @@ namespace PeldeNor
         static private ResourceDictionary resourceDictionary = null;
         static internal int LCID = 0;
         [DllImport("kernel32.dll", EntryPoint = "GetSystemDefaultLCID", CharSet = CharSet.Auto)]
-        static extern ushort GetSystemDefaultLanguID();
+        static extern ushort GetSystemDefaultLCID();
         static internal void Load_ResourceDictionary()
         {
             try
@@ -22,7 +22,7 @@ namespace PeldeNor
             try
             {
                 if (LCID == 0)
-                    LCID = Convert.ToInt32(GetSystemDefaultLanguID());
+                    LCID = GetSystemDefaultLCID();
             }
             catch { }
             // 1033 is the final fallback and the only dictionary loaded when the chosen one fails.
