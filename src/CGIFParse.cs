@@ -119,8 +119,6 @@ namespace PeldeNor
         private bool Enforce = false;
 
 
-        // Implement Private Methods........
-
         private bool ParseGIFData()
         {
             string head = Encoding.ASCII.GetString(GIFDataBytes, 0, 6);
@@ -134,12 +132,12 @@ namespace PeldeNor
                 ImageWidth = BitConverter.ToUInt16(GIFDataBytes, CurByteIndex);
                 ImageHeight = BitConverter.ToUInt16(GIFDataBytes, CurByteIndex + 2);
                 byte lspDataBlock = GIFDataBytes[CurByteIndex + 4];
-                bool hasGlobaltColorTable = ((lspDataBlock & 0x80) > 0);
+                bool hasGlobalColorTable = ((lspDataBlock & 0x80) > 0);
                 // Skips width, height, the packed field, background colour index and aspect ratio:
                 // 7 bytes.
                 CurByteIndex += 7;
 
-                if (hasGlobaltColorTable)
+                if (hasGlobalColorTable)
                 {
                     int sizeOfGlobalColorTable = lspDataBlock & 0x07;
                     // The table holds 2^(n+1) RGB entries; n = 7 gives 256 * 3 = 768 bytes.
@@ -285,7 +283,7 @@ namespace PeldeNor
             {
                 // Earlier frames stay visible, so each frame is drawn over the previous ones.
                 TargetCanvas.Children[CurFrameIndex].Visibility = Visibility.Visible;
-                _DispatcherTimer.Interval = new System.TimeSpan(0, 0, 0, 0, (TargetCanvas.Children[CurFrameIndex] as GIFFrame).DelayTime);
+                _DispatcherTimer.Interval = new TimeSpan(0, 0, 0, 0, (TargetCanvas.Children[CurFrameIndex] as GIFFrame).DelayTime);
                 _DispatcherTimer.Start();
                 CurFrameIndex++;
             }

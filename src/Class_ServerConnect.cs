@@ -49,12 +49,12 @@ namespace PeldeNor
                 Task<System.Net.WebResponse> responseTask = conn.GetResponseAsync();
                 // GetResponseAsync does not apply Timeout, so the request is aborted once it passes.
                 if (await Task.WhenAny(responseTask, Task.Delay(Timeout)) != responseTask) conn.Abort();
-                using (System.Net.HttpWebResponse response = (System.Net.HttpWebResponse)(await responseTask))
+                using (System.Net.WebResponse response = await responseTask)
                     response.GetResponseStream().CopyTo(buff);
                 
                 return buff.ToArray();
             }        
-            catch { return Encoding.UTF8.GetBytes("ErrorCode : 0x99999999"); };
+            catch { return Encoding.UTF8.GetBytes("ErrorCode : 0x99999999"); }
         }
         internal static async Task<string> Install_RAMDisk()
         {
